@@ -86,7 +86,7 @@ namespace NetUFO.Controller
 			SqlGuid guidID = SqlGuid.Null;
 			try
 			{
-				guidID = (SqlGuid)Database.ExecuteScalar(Database.CONNECTION_STRING, CommandType.StoredProcedure, SQL_INSERT, aParms);		
+				guidID = new SqlGuid((System.Guid)Database.ExecuteScalar(Database.CONNECTION_STRING, CommandType.StoredProcedure, SQL_INSERT, aParms));		
 				tx.Commit();
 			}
 			catch

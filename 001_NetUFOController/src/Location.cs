@@ -90,7 +90,7 @@ namespace NetUFO.Controller
 		
 			try
 			{
-				m_guidID = (SqlGuid)Database.ExecuteScalar(Database.CONNECTION_STRING, CommandType.StoredProcedure, SQL_INSERT, aParms);		
+				m_guidID = new SqlGuid((System.Guid)Database.ExecuteScalar(Database.CONNECTION_STRING, CommandType.StoredProcedure, SQL_INSERT, aParms));		
 				tx.Commit();
 				m_bDirty = false;
 			}
