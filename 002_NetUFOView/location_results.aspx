@@ -1,0 +1,10 @@
+<%@ Page Inherits="NetUFO.View.LocationResults" %>
+<html>
+<head><title>NetUFO: Location Results</title></head>
+<body>
+	<ufo:Header id="header" runat="server" />
+	<ufo:Navigation id="navigation" runat="server" />
+	<ufo:ReportGrid id="theGrid" runat="server" />
+	<ufo:Footer id="footer" runat="server" />
+</body>
+</html>
