@@ -13,9 +13,10 @@ TDS_PORT=$(sed -n 's/.*Data Source=127\.0\.0\.1,\([0-9]*\);.*/\1/p' "$SITE/Web.c
 export MONO_EVENTLOG_TYPE=local:$RUN/eventlog
 
 install() {
-	if ! command -v mono >/dev/null || ! command -v fastcgi-mono-server4 >/dev/null || ! command -v nginx >/dev/null || ! command -v pg_ctlcluster >/dev/null; then
+	local packages="mono-complete mono-fastcgi-server4 nginx-light postgresql curl"
+	if ! dpkg -s $packages >/dev/null 2>&1; then
 		apt-get update
-		DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete mono-fastcgi-server4 nginx-light postgresql
+		DEBIAN_FRONTEND=noninteractive apt-get install -y $packages
 	fi
 	dotnet build "$SITE" -nologo -v q
 	dotnet build "$ROOT/example" -nologo -v q
