@@ -76,7 +76,7 @@ namespace NetUFO.Stubs
 					else if(TDS_LOGIN7 == type && !Login(msg))
 						break;
 					else if(TDS_BATCH == type)
-						Execute("SELECT * FROM " + Encoding.Unicode.GetString(msg, SkipHeaders(msg), msg.Length - SkipHeaders(msg)).Trim() + "()", null, TOKEN_DONE);
+						Batch(msg);
 					else if(TDS_RPC == type)
 						Rpc(msg);
 					else if(TDS_TRANSACTION == type)
@@ -203,6 +203,13 @@ namespace NetUFO.Stubs
 			return Encoding.Unicode.GetString(msg, BitConverter.ToUInt16(msg, at), 2 * BitConverter.ToUInt16(msg, at + 2));
 		}
 
+		// A batch that is only a procedure name runs that procedure, as SQL Server does.
+		private void Batch(byte[] msg)
+		{
+			int start = SkipHeaders(msg);
+			Execute("SELECT * FROM " + Encoding.Unicode.GetString(msg, start, msg.Length - start).Trim() + "()", null, TOKEN_DONE);
+		}
+
 		private void Rpc(byte[] msg)
 		{
 			BinaryReader r = new BinaryReader(new MemoryStream(msg));
@@ -240,7 +247,7 @@ namespace NetUFO.Stubs
 			if(TYPE_TEXT == type || TYPE_NTEXT == type)
 			{
 				r.ReadInt32();
-				byte[] collation = r.ReadBytes(COLLATION.Length);
+				r.ReadBytes(COLLATION.Length);
 				int len = r.ReadInt32();
 				if(-1 == len)
 					return DBNull.Value;
