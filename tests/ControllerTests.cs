@@ -56,8 +56,12 @@ namespace NetUFO.Tests
 		}
 
 		[Fact]
-		public void LocationUpdateDoesNothingForAnUnchangedLocation()
+		public void LocationUpdateDoesNothingForAnUnchangedOrUninsertedLocation()
 		{
+			Location fresh = new Location();
+			fresh.City = "Phoenix" + m_strWord;
+			fresh.Update();
+			Assert.True(fresh.Dirty);
 			Location location = new Location(SqlGuid.Null, "Roswell" + m_strWord, "NM", "USA");
 			location.Insert();
 			Location other = FindLocation(location.Id);

@@ -94,12 +94,16 @@ namespace NetUFO.Controller
 				tx.Rollback();
 				throw;
 			}
+			finally
+			{
+				connection.Close();
+			}
 			return guidID;
 		}
 
 		public static void Update(SqlGuid id, string strCodeName, string strPassword)
 		{
-			if(SqlGuid.Null == id || 0 == strCodeName.Length || 0 == strPassword.Length)
+			if(id.IsNull || 0 == strCodeName.Length || 0 == strPassword.Length)
 				return;
 
 			SqlParameter[] aParms = GetUpdateParameters();
@@ -121,6 +125,10 @@ namespace NetUFO.Controller
 			{
 				tx.Rollback();
 				throw;
+			}
+			finally
+			{
+				connection.Close();
 			}
 		}
 

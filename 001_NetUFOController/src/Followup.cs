@@ -91,13 +91,17 @@ namespace NetUFO.Controller
 		
 			try
 			{
-				Database.ExecuteNonQuery(Database.CONNECTION_STRING, CommandType.StoredProcedure, SQL_INSERT, aParms);		
+				Database.ExecuteNonQuery(tx, CommandType.StoredProcedure, SQL_INSERT, aParms);		
 				tx.Commit();
 			}
 			catch
 			{
 				tx.Rollback();
 				throw;
+			}
+			finally
+			{
+				connection.Close();
 			}
 		}
 

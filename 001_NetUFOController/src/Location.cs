@@ -99,11 +99,15 @@ namespace NetUFO.Controller
 				tx.Rollback();
 				throw;
 			}
+			finally
+			{
+				connection.Close();
+			}
 		}
 
 		public void Update()
 		{
-			if(false == m_bDirty || SqlGuid.Null == m_guidID)
+			if(false == m_bDirty || m_guidID.IsNull)
 				return;
 
 			SqlParameter[] aParms = GetUpdateParameters();
@@ -127,6 +131,10 @@ namespace NetUFO.Controller
 			{
 				tx.Rollback();
 				throw;
+			}
+			finally
+			{
+				connection.Close();
 			}
 		}
 		

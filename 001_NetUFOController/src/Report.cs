@@ -205,15 +205,13 @@ namespace NetUFO.Controller
 
 			SqlConnection cn = new SqlConnection(Database.CONNECTION_STRING);
 			cn.Open();
-			// The transaction lives on cn, but the insert below runs through
-			// Database.ExecuteNonQuery with the connection string, not with cn or this
-			// transaction, so Commit and Rollback here govern only cn.
+			// The insert below runs on cn, inside this transaction.
 			SqlTransaction transaction = cn.BeginTransaction();
 
 			try
 			{
 				// ---- PERSIST TO DATABASE ----
-				Database.ExecuteNonQuery(Database.CONNECTION_STRING, CommandType.StoredProcedure, SQL_INSERT, parms);
+				Database.ExecuteNonQuery(transaction, CommandType.StoredProcedure, SQL_INSERT, parms);
 
 				transaction.Commit();
 			}
