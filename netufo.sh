@@ -5,7 +5,7 @@
 #   bash netufo.sh test      the same, then the tests; stops everything and exits with the tests' code
 set -euo pipefail
 ROOT=$(cd "$(dirname "$0")" && pwd)
-SITE=$ROOT/002_NetUFOView
+SITE=$ROOT/NetUFO.View
 RUN=${TMPDIR:-/tmp}/netufo
 PORT=${NETUFO_PORT:-8080}
 # The stand-in listens on the port that the site's ConnectionString names.
@@ -42,7 +42,7 @@ up() {
 		DROP DATABASE IF EXISTS netufo WITH (FORCE);
 		CREATE DATABASE netufo OWNER netufo;
 	SQL
-	PGPASSWORD=netufo psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U netufo -d netufo -f "$ROOT/001_NetUFOController/schema.sql"
+	PGPASSWORD=netufo psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U netufo -d netufo -f "$ROOT/NetUFO.Controller/schema.sql"
 	# the SQL Server stand-in, then the ASP.NET host behind nginx
 	dotnet "$ROOT/stubs/TdsServer/bin/Debug/net10.0/TdsServer.dll" "$TDS_PORT" "Host=127.0.0.1;Port=5432" >"$RUN/tds.log" 2>&1 &
 	fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:9010 >"$RUN/fastcgi.log" 2>&1 &
