@@ -32,9 +32,7 @@ namespace NetUFO.View
 			oTable.Columns.Add("state", typeof(String));
 			oTable.Columns.Add("agent", typeof(String));
 			oTable.Columns.Add("title", typeof(String));
-            System.Data.DataColumn[] m_oDataColumn = new System.Data.DataColumn[1];
-			m_oDataColumn[0] = oTable.Columns[0];
-			oTable.PrimaryKey = m_oDataColumn;
+			oTable.PrimaryKey = new DataColumn[] { oTable.Columns[0] };
 			DataRow oRow;
 			foreach(Report o in l)
 			{
@@ -62,9 +60,7 @@ namespace NetUFO.View
 			oTable.Columns.Add("country", typeof(String));
 			oTable.Columns.Add("city", typeof(String));
 			oTable.Columns.Add("state", typeof(String));
-            System.Data.DataColumn[] m_oDataColumn = new System.Data.DataColumn[1];
-			m_oDataColumn[0] = oTable.Columns[0];
-			oTable.PrimaryKey = m_oDataColumn;
+			oTable.PrimaryKey = new DataColumn[] { oTable.Columns[0] };
 			DataRow oRow;
 			foreach(Location o in Location.GetList())
 			{				
@@ -121,9 +117,7 @@ namespace NetUFO.View
 			oTable.Columns.Add("agent", typeof(String));
 			oTable.Columns.Add("title", typeof(String));
 			oTable.Columns.Add("text", typeof(String));
-            System.Data.DataColumn[] m_oDataColumn = new System.Data.DataColumn[1];
-			m_oDataColumn[0] = oTable.Columns[0];
-			oTable.PrimaryKey = m_oDataColumn;
+			oTable.PrimaryKey = new DataColumn[] { oTable.Columns[0] };
 			DataRow oRow;			
 			if(oReport != null)
 			{				
@@ -154,9 +148,7 @@ namespace NetUFO.View
 			oTable.Columns.Add("date", typeof(String));
 			oTable.Columns.Add("agent", typeof(String));
 			oTable.Columns.Add("text", typeof(String));
-            System.Data.DataColumn[] m_oDataColumn = new System.Data.DataColumn[1];
-			m_oDataColumn[0] = oTable.Columns[0];
-			oTable.PrimaryKey = m_oDataColumn;
+			oTable.PrimaryKey = new DataColumn[] { oTable.Columns[0] };
 			DataRow oRow;
 			foreach(Followup o in Followup.GetList(new SqlGuid(reportId)))
 			{
